@@ -1,0 +1,22 @@
+using System;
+
+namespace MigrationLogic
+{
+    public class ProgressEventArgs : EventArgs
+    {
+        int overallpct;
+        string currtbl;
+        int tblpct;
+
+
+        public int totalpct { get; set; }
+
+
+
+        public string currenttable { get; set; }
+
+
+
+        public int tablepct { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+namespace MigrationLogic
+{
+    public class PublicEnumerators
+    {
+
+        public enum CurrDatabaseType
+        {
+            Access,
+            SQL,
+            Unknown
+        }
+
+        public enum CurrInstallationType
+        {
+            NonNetwork,
+            Server, 
+            Client,
+            ClientAndServer,
+            Unknown
+        }
+
+    }
+}
