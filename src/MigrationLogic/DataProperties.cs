@@ -1,4 +1,7 @@
 using NoahSystemCS_SharedLib;
+using System;
+using System.Linq;
+using System.Reflection;
 using Microsoft.Win32;
 using System.Security;
 using System.Security.Cryptography;
@@ -142,6 +145,40 @@ namespace MigrationLogic
         public static string Language { get; set; }
         public static string TargetDB { get; set; } 
         #endregion
+
+        public static readonly string[] NoahValueNames = { "InstallationType", "NOAH3DatabaseType", "NOAH3InstallationType", "Noahversion", "DatabaseType", "TcpPort", "ServerPath", "AccessDatabasepath", "HipaaLogEnabled", "PathServerValues", "Profiles" };
+        public static readonly string[] ClientValueNames = { "Number", "UserName", "LastUsedProfile", "LoginSystemEnabled", "LockAccountAfterBadAtempts", "PasswordNeverExpires", "PasswordExpiresAfter", "ForcePasswordChange", "ForceStrongPasswords", "UseNoahLogin", "UseActiveDirectory", "UseOpenID", "OpenIDClientId", "OpenIDResource", "OpenIDAuthority", "OpenIDRedirectUrl", "RoleOrGroupAdministrator", "RoleOrGroupLevel1User", "RoleOrGroupLevel2User", "AllowCreateUserAtLogon", "RequireExportPassword", "RequireExportNote", "PasswordReminder", "ClientNumbering", "AdminRights", "User1Rights", "User2Rights" };
+        public static readonly string[] BackupValueNames = { "SchedulerDay", "SchedulerTime", "SchedulerTimeInterval", "Automatic", "BackupLocation" };
+        public static readonly string[] SettingNames = ClientValueNames.Concat(BackupValueNames).Concat(new[] { "Region", "Language" }).ToArray();
+
+        public static Type TypeOf(string name)
+        {
+            MemberInfo member = typeof(DataProperties).GetMember(name)[0];
+            return member is PropertyInfo ? ((PropertyInfo)member).PropertyType : ((FieldInfo)member).FieldType;
+        }
+
+        public static object Get(string name)
+        {
+            MemberInfo member = typeof(DataProperties).GetMember(name)[0];
+            return member is PropertyInfo ? ((PropertyInfo)member).GetValue(null) : ((FieldInfo)member).GetValue(null);
+        }
+
+        /// <summary>
+        /// Set the value of that name; a text or number becomes the text or enumeration that the value is
+        /// </summary>
+        public static void Set(string name, object value)
+        {
+            Type type = TypeOf(name);
+            if (value != null && type.IsEnum)
+                value = Enum.Parse(type, value.ToString());
+            else if (value != null && type == typeof(string))
+                value = value.ToString();
+            MemberInfo member = typeof(DataProperties).GetMember(name)[0];
+            if (member is PropertyInfo)
+                ((PropertyInfo)member).SetValue(null, value);
+            else
+                ((FieldInfo)member).SetValue(null, value);
+        }
 
 
     }

@@ -2,6 +2,8 @@ using System;
 
 namespace MigrationLogic
 {
+    public delegate void ProgressDelegate(object sender, ProgressEventArgs e);
+
     public class ProgressEventArgs : EventArgs
     {
         int overallpct;

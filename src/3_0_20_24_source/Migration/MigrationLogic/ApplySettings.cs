@@ -2,6 +2,14 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.ServiceProcess;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+using Microsoft.Win32;
+using NoahLegacyDatabaseReader;
 using Privevex.Noah.BusinessAPI;
 using BusinessSystemExternalControlsLibrary.Implementation;
 using System.Security.Principal;
@@ -13,6 +21,9 @@ namespace MigrationLogic
     public partial class ApplySettings
     {
         public bool BreakMigration = false;
+        private const string Noah4RegKey = @"SOFTWARE\Privevex\Noah4";
+        private static readonly string[] ModuleTables = { "Events", "Actions" };
+        private DatabaseCopier copier;
         /// <summary>
         /// ApplySettings handles migration process
         /// </summary>
@@ -61,7 +72,7 @@ namespace MigrationLogic
 
         public void StoreInfoSettings(string settingsFile)
         {
-
+            StoreValues(settingsFile, DataProperties.NoahValueNames);
         }
 
         /// <summary>
@@ -70,7 +81,26 @@ namespace MigrationLogic
         /// <param name="settingsFile">Path to settings</param>
         public void StoreSettings(string settingsFile)
         {
+            StoreValues(settingsFile, DataProperties.SettingNames);
+        }
 
+        /// <summary>
+        /// Write one element per DataProperties name into the settings file, keeping the other elements
+        /// </summary>
+        private static void StoreValues(string settingsFile, string[] names)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(settingsFile));
+            XElement settings = File.Exists(settingsFile) ? XElement.Load(settingsFile) : new XElement("MigrationSettings");
+            foreach (string name in names)
+            {
+                settings.Elements(name).Remove();
+                object value = DataProperties.Get(name);
+                if (value is List<DataHolderClass>)
+                    settings.Add(new XElement(name, ((List<DataHolderClass>)value).Select(item => new XElement("Value", new XAttribute("Identifier", item.Identifier), item.Value))));
+                else if (value != null)
+                    settings.Add(new XElement(name, value));
+            }
+            settings.Save(settingsFile);
         }
 
         private readonly BusinessSystemSettings bsSettings;
@@ -82,7 +112,7 @@ namespace MigrationLogic
         /// </summary>
         public void checkTargetDB()
         {
-
+            PutConfigData("Database", "TableProcessingDone", HasDestinationAlreadyData(DataProperties.TargetDB) ? "1" : "0");
 
         }
 
@@ -93,7 +123,8 @@ namespace MigrationLogic
 
         public bool MigrateModules()
         {
-            return true;
+            string from = getPathToMigrateDB();
+            return CopyTables(from, DataProperties.TargetDB, DatabaseReader.GetTables(from).Intersect(ModuleTables).ToList());
         }
 
         /// <summary>
@@ -102,6 +133,33 @@ namespace MigrationLogic
         /// <returns></returns>
         public bool applyStoredSettings()
         {
+            try
+            {
+                foreach (XElement element in XElement.Load(Properties.MigrationSettingsFile).Elements())
+                {
+                    string name = element.Name.LocalName;
+                    if (DataProperties.TypeOf(name) == typeof(List<DataHolderClass>))
+                        DataProperties.Set(name, element.Elements().Select(item => new DataHolderClass { Identifier = (int)item.Attribute("Identifier"), Value = item.Value }).ToList());
+                    else
+                        DataProperties.Set(name, element.Value);
+                }
+            }
+            catch (Exception e)
+            {
+                ProgLogger.WriteCatch(5, e.Source, e.GetType().ToString(), e.Message + e.StackTrace);
+                return false;
+            }
+            foreach (string name in DataProperties.ClientValueNames)
+            {
+                string value = DataProperties.Get(name) as string;
+                if (value != null && !PutConfigData("Client", name, value))
+                    return false;
+            }
+            if (IsClientAutomaticNumbering() && !PutClientNumbering(DataProperties.Number))
+                return false;
+            MigrateUserRoles();
+            if ((DataProperties.NOAH3InstallationType == PublicEnumerators.CurrInstallationType.Server || DataProperties.NOAH3InstallationType == PublicEnumerators.CurrInstallationType.ClientAndServer) && !MakeDefaultServerProfile())
+                return false;
             return true;
 
         }
@@ -113,7 +171,7 @@ namespace MigrationLogic
         /// Flase otherwise</returns>
         private bool IsClientAutomaticNumbering()
         {
-            return true;
+            return DataProperties.ClientNumbering == "1";
         }
 
         /// <summary>
@@ -122,6 +180,15 @@ namespace MigrationLogic
         /// <returns></returns>
         public bool applyStoredDatabaseSettings()
         {
+            foreach (string name in DataProperties.BackupValueNames)
+            {
+                if (!PutBusinessSystemData(name, InstanceID, 0, (string)DataProperties.Get(name)))
+                    return false;
+            }
+            int day, time, timeSpan;
+            if (!int.TryParse(DataProperties.SchedulerDay, out day) || !int.TryParse(DataProperties.SchedulerTime, out time) || !int.TryParse(DataProperties.SchedulerTimeInterval, out timeSpan)
+                || !PutBusinessSystemData("NextBackup", InstanceID, 0, calculateScheduleTime(day, time, timeSpan).ToString("s")))
+                return false;
             return true;
         }
 
@@ -130,7 +197,9 @@ namespace MigrationLogic
         /// </summary>
         public void MigrateUserRoles()
         {
-
+            PutUserRoles(0, DataProperties.AdminRights);
+            PutUserRoles(1, DataProperties.User1Rights);
+            PutUserRoles(2, DataProperties.User2Rights);
         }
 
         /// <summary>
@@ -142,7 +211,8 @@ namespace MigrationLogic
         /// after an error occurs while migrating to target database</returns>
         public static bool HasDestinationAlreadyData(string to)
         {
-
+            if (!DatabaseReader.GetTables(to).Any(table => DatabaseReader.CountRows(to, table) > 0))
+                return false;
             return true;
 
         }
@@ -158,12 +228,34 @@ namespace MigrationLogic
         /// <returns>Success of migration</returns>
         public bool MigrateDB(string from, string to, string path)
         {
-            return true;
+            Directory.CreateDirectory(path);
+            List<string> tables = DatabaseReader.GetTables(from).Except(ModuleTables).ToList();
+            if (HasDestinationAlreadyData(to))
+            {
+                // go on from the first table that the interrupted run did not finish
+                tables = tables.SkipWhile(table => DatabaseReader.CountRows(to, table) == DatabaseReader.CountRows(from, table)).ToList();
+            }
+            return CopyTables(from, to, tables);
+        }
+
+        /// <summary>
+        /// Run the copier on a thread, its progress relayed and its failures handed to DatabaseCommandHandler
+        /// </summary>
+        private bool CopyTables(string from, string to, List<string> tables)
+        {
+            copier = new DatabaseCopier { CommandHandler = DatabaseCommandHandler, Stop = BreakMigration };
+            copier.Progress += DatabaseMigrationProgressEvent;
+            bool done = false;
+            Thread thread = new Thread(() => done = copier.CopyTables(from, to, tables));
+            thread.Start();
+            thread.Join();
+            return done;
         }
 
         private void DatabaseMigrationProgressEvent(int totalpct, string currenttable, int tablepct)
         {
-          
+            ProgressEvent?.Invoke(this, new ProgressEventArgs { totalpct = totalpct, currenttable = currenttable, tablepct = tablepct });
+            copier.Stop = BreakMigration;
         }
 
         /// <summary>
@@ -173,6 +265,10 @@ namespace MigrationLogic
         /// <returns>Success of copy</returns>
         public bool MigrateExternal(string filePath, string to)
         {
+            if (!File.Exists(filePath))
+                return false;
+            Directory.CreateDirectory(to);
+            File.Copy(filePath, Path.Combine(to, Path.GetFileName(filePath)), true);
             return true;
         }
 
@@ -185,6 +281,15 @@ namespace MigrationLogic
         /// <returns></returns>
         public bool DetectLocal(string path)
         {
+            using (RegistryKey noah4 = Registry.LocalMachine.CreateSubKey(Noah4RegKey))
+            {
+                noah4.SetValue("SQLEXPRESSPRESENT", Process.GetProcessesByName("sqlservr").Length > 0 ? 1 : 0);
+            }
+            using (RegistryKey noah3 = Registry.LocalMachine.OpenSubKey(CheckForNoah3.Noah3RegKey))
+            {
+                if (noah3 == null || !string.Equals(noah3.GetValue("AccessDatabasepath") as string, path, StringComparison.OrdinalIgnoreCase) || !File.Exists(path))
+                    return false;
+            }
 
             return true;
         }
@@ -220,7 +325,7 @@ namespace MigrationLogic
 
                 if (index >= 0)
                 {
-                    count = count - index;
+                    count = count - index - 1;
                     lastUsed = paths[count].Value;
                 }
             }
@@ -250,8 +355,10 @@ namespace MigrationLogic
         /// <returns></returns>
         public string getPathToMigrateDB()
         {
+            if (DataProperties.NOAH3DatabaseType == PublicEnumerators.CurrDatabaseType.Access)
+                return DataProperties.AccessDatabasepath;
 
-            return "";
+            return GetLastUsedDatabasePath(DataProperties.PathServerValues, DataProperties.Profiles, DataProperties.LastUsedProfile);
         }
 
         /// <summary>
@@ -262,7 +369,7 @@ namespace MigrationLogic
         /// <returns>index</returns>
         public int GetMatch(string input, string matchPattern)
         {
-            return 0;
+            return input.IndexOf(matchPattern, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
@@ -273,7 +380,10 @@ namespace MigrationLogic
         /// <param name="timeSpan">Repeat time</param>
         public DateTime calculateScheduleTime(int day, int time, int timeSpan)
         {
-            return DateTime.Now; ;
+            DateTime next = GetNextDateForDay(DateTime.Today, (DayOfWeek)day).AddHours(time);
+            if (next <= DateTime.Now)
+                next = next.AddDays(timeSpan);
+            return next;
         }
 
 
@@ -287,7 +397,7 @@ namespace MigrationLogic
         public static DateTime GetNextDateForDay(DateTime startDate, DayOfWeek desiredDay)
         {
 
-            return new DateTime();
+            return startDate.AddDays(DaysToAdd(startDate.DayOfWeek, desiredDay));
         }
 
         /// <summary>
@@ -298,7 +408,7 @@ namespace MigrationLogic
         /// <returns></returns>
         public static Int32 DaysToAdd(DayOfWeek current, DayOfWeek desired)
         {
-            return 0;
+            return ((int)desired - (int)current + 7) % 7;
         }
 
         /// <summary>
@@ -310,6 +420,8 @@ namespace MigrationLogic
         /// <returns>True if worked correctly, false otherwise</returns>
         public bool PutConfigData(string scope, string property, string value)
         {
+            if (!NCConnect.PutConfigData(scope, property, value))
+                return false;
             return true;
 
         }
@@ -324,6 +436,8 @@ namespace MigrationLogic
         /// <returns>True if worked correctly, false otherwise</returns>
         public bool PutBusinessSystemData(string dataType, int key1, int key2, string data)
         {
+            if (!bsSettings.PutBusinessSystemData(dataType, key1, key2, data))
+                return false;
             return true;
         }
 
@@ -333,6 +447,8 @@ namespace MigrationLogic
         /// <param name="NumberingValue">Data to set</param>
         public bool PutClientNumbering(string NumberingValue)
         {
+            if (!PutBusinessSystemData("ClientNumbering", InstanceID, 0, NumberingValue))
+                return false;
             return true;
         }
 
@@ -342,6 +458,8 @@ namespace MigrationLogic
         /// <param name="rights">User rights to set</param>
         public bool PutUserRoles(int level, UserRights rights)
         {
+            if (!_businessAPI.PutUserRoles(InstanceID, level, rights))
+                return false;
             return true;
         }
 
@@ -352,8 +470,11 @@ namespace MigrationLogic
         /// <returns></returns>
         public string getServerName(string path)
         {
+            if (!path.StartsWith(@"\\"))
+                return "";
+            int end = GetNthIndex(path, '\\', 3);
 
-            return "";
+            return end < 0 ? path.Substring(2) : path.Substring(2, end - 2);
         }
 
         /// <summary>
@@ -365,7 +486,12 @@ namespace MigrationLogic
         /// <returns></returns>
         public int GetNthIndex(string s, char t, int n)
         {
-            return 0;
+            for (int i = 0; i < s.Length; i++)
+            {
+                if (s[i] == t && --n == 0)
+                    return i;
+            }
+            return -1;
         }
 
         /// <summary>
@@ -375,7 +501,7 @@ namespace MigrationLogic
         /// <returns></returns>
         public static Byte[] ConvertToByeArray(string strXmlData)
         {
-            return null;
+            return Encoding.UTF8.GetBytes(strXmlData);
         }
 
         /// <summary>
@@ -383,6 +509,16 @@ namespace MigrationLogic
         /// </summary>
         public static void StartService(string serviceName, int timeoutMilliseconds)
         {
+            try
+            {
+                ServiceController service = new ServiceController(serviceName);
+                service.Start();
+                service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(timeoutMilliseconds));
+            }
+            catch (Exception e)
+            {
+                ProgLogger.WriteCatch(5, e.Source, e.GetType().ToString(), e.Message);
+            }
         }
 
         /// <summary>
@@ -390,6 +526,16 @@ namespace MigrationLogic
         /// </summary>
         public static void StopService(string serviceName, int timeoutMilliseconds)
         {
+            try
+            {
+                ServiceController service = new ServiceController(serviceName);
+                service.Stop();
+                service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMilliseconds(timeoutMilliseconds));
+            }
+            catch (Exception e)
+            {
+                ProgLogger.WriteCatch(5, e.Source, e.GetType().ToString(), e.Message);
+            }
         }
 
         /// <summary>
@@ -397,6 +543,8 @@ namespace MigrationLogic
         /// </summary>
         public static void RestartService(string serviceName, int timeoutMilliseconds)
         {
+            StopService(serviceName, timeoutMilliseconds);
+            StartService(serviceName, timeoutMilliseconds);
         }
 
         /// <summary>
@@ -405,11 +553,16 @@ namespace MigrationLogic
         /// <returns></returns>
         public bool MakeDefaultServerProfile()
         {
+            if (!PutConfigData("ServerProfile", "Default", getServerName(DataProperties.ServerPath)))
+                return false;
             return true;
         }
         public static void SetMigrationWizardToTrue()
         {
-
+            using (RegistryKey noah4 = Registry.LocalMachine.CreateSubKey(Noah4RegKey))
+            {
+                noah4.SetValue("MigrationWizard", "True");
+            }
         }
 
     }
