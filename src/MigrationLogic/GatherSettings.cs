@@ -68,10 +68,14 @@ namespace MigrationLogic
                     foreach (string name in DataProperties.NoahValueNames.Concat(DataProperties.SettingNames))
                     {
                         if (DataProperties.TypeOf(name) != typeof(List<DataHolderClass>))
+                        {
                             DataProperties.Set(name, key.GetValue(name));
-                        else
-                            using (RegistryKey list = key.OpenSubKey(name))
-                                DataProperties.Set(name, list == null ? null : list.GetValueNames().Select(number => new DataHolderClass { Identifier = int.Parse(number), Value = list.GetValue(number).ToString() }).OrderBy(item => item.Identifier).ToList());
+                            continue;
+                        }
+                        using (RegistryKey list = key.OpenSubKey(name))
+                        {
+                            DataProperties.Set(name, list == null ? null : list.GetValueNames().Select(number => new DataHolderClass { Identifier = int.Parse(number), Value = list.GetValue(number).ToString() }).OrderBy(item => item.Identifier).ToList());
+                        }
                     }
                     clientExists = key.GetSubKeyNames().Contains("Client", StringComparer.OrdinalIgnoreCase);
                     serverExists = key.GetSubKeyNames().Contains("Server", StringComparer.OrdinalIgnoreCase);
