@@ -21,6 +21,7 @@ namespace MigrationLogic
             ApplySettings apply = new ApplySettings(new BusinessAPI());
             string file = Properties.MigrationSettingsFile;
             string folder = Path.GetDirectoryName(DataProperties.TargetDB);
+            string migrationFolder = Path.GetDirectoryName(file);
             if (DataProperties.SilentGather && !(Run("Detect Noah 3", CheckForNoah3.checkForNoah3)
                 && Run("Gather the Noah 3 settings", new GatherSettings().gaterSettings)
                 && Run("Store the settings in " + file, () => { apply.StoreInfoSettings(file); apply.StoreSettings(file); return true; })))
@@ -29,9 +30,9 @@ namespace MigrationLogic
             if (DataProperties.SilentApply
                 && (!CommandLineProperties.Settings || Run("Apply the settings to Noah 4", apply.applyStoredSettings) && Run("Apply the backup settings to Noah 4", apply.applyStoredDatabaseSettings))
                 && (!CommandLineProperties.Database || Run("Migrate the database to " + DataProperties.TargetDB, () => apply.MigrateDB(apply.getPathToMigrateDB(), DataProperties.TargetDB, folder)))
-                && (!CommandLineProperties.ExternalMigration || Run("Copy the Noah 3 database to " + Path.GetDirectoryName(file) + " and migrate the copy", () =>
-                    apply.MigrateExternal(apply.getPathToMigrateDB(), Path.GetDirectoryName(file))
-                    && apply.MigrateDB(Path.Combine(Path.GetDirectoryName(file), Path.GetFileName(apply.getPathToMigrateDB())), DataProperties.TargetDB, folder)))
+                && (!CommandLineProperties.ExternalMigration || Run("Copy the Noah 3 database to " + migrationFolder + " and migrate the copy", () =>
+                    apply.MigrateExternal(apply.getPathToMigrateDB(), migrationFolder)
+                    && apply.MigrateDB(Path.Combine(migrationFolder, Path.GetFileName(apply.getPathToMigrateDB())), DataProperties.TargetDB, folder)))
                 && (!CommandLineProperties.Modules || Run("Migrate the modules", apply.MigrateModules)))
                 log.Info("Silent migration done");
         }
