@@ -222,6 +222,7 @@ public class MigrationTests
         ApplySettings apply = new ApplySettings(new BusinessAPI());
         Assert.Equal(@"\\NOAHSRV\share\noah", apply.getPathToMigrateDB());
         Assert.Equal(@"\\NOAHSRV\share\noah", apply.GetLastUsedDatabasePath(DataProperties.PathServerValues, DataProperties.Profiles, @"\\NOAHSRV\share\noah"));
+        Assert.Equal(@"\\OLDSRV\share\noah", apply.GetLastUsedDatabasePath(DataProperties.PathServerValues, DataProperties.Profiles, "Office"));
         Assert.Equal(new[] { "Office", "Clinic" }, apply.localProfiles(DataProperties.Profiles));
         Assert.Equal("NOAHSRV", apply.getServerName(@"\\NOAHSRV\share\noah"));
         Assert.Equal("NOAHSRV", apply.getServerName(@"\\NOAHSRV"));

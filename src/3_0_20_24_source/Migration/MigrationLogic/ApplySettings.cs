@@ -307,26 +307,25 @@ namespace MigrationLogic
             if (paths != null)
             {
                 int index = -1;
-                int count = paths.Count;
                 for (int i = 0; i < paths.Count; i++)
                 {
                     DataHolderClass lastp = paths[i];
                     int tempInt = GetMatch(lastp.Value, lastUsed);
-                    if (tempInt > 0)
+                    if (tempInt >= 0)
                     {
-                        index = tempInt;
+                        index = i;
                     }
                     else
                     {
                         DataHolderClass lastn = names[i];
-                        index = GetMatch(lastn.Value, lastUsed);
+                        if (GetMatch(lastn.Value, lastUsed) >= 0)
+                            index = i;
                     }
                 }
 
                 if (index >= 0)
                 {
-                    count = count - index - 1;
-                    lastUsed = paths[count].Value;
+                    lastUsed = paths[index].Value;
                 }
             }
 
