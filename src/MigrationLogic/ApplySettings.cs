@@ -53,21 +53,21 @@ namespace MigrationLogic
 
         private object DatabaseCommandHandler(object cmd)
         {
-            int length = 0;
+            int command = 0;
             string msg = "";
             string caption = "";
             try
             {
-                length = int.Parse((cmd as Privevex.Noah.ClientIF.ControlCommand).Command);
+                command = int.Parse((cmd as Privevex.Noah.ClientIF.ControlCommand).Command);
                 msg = ((cmd as Privevex.Noah.ClientIF.ControlCommand).Parameters[0]);
                 caption = ((cmd as Privevex.Noah.ClientIF.ControlCommand).Parameters[1]);
             }
             catch { }
-            if (length == 1)
+            if (command == 1)
             {
                 ShowErrorMessage(msg, caption);
             }
-            return (object)length;
+            return command;
         }
 
         public void StoreInfoSettings(string settingsFile)
