@@ -309,16 +309,13 @@ namespace MigrationLogic
                 int index = -1;
                 for (int i = 0; i < paths.Count; i++)
                 {
-                    DataHolderClass lastp = paths[i];
-                    int tempInt = GetMatch(lastp.Value, lastUsed);
-                    if (tempInt >= 0)
+                    if (GetMatch(paths[i].Value, lastUsed) >= 0)
                     {
                         index = i;
                     }
                     else
                     {
-                        DataHolderClass lastn = names[i];
-                        if (GetMatch(lastn.Value, lastUsed) >= 0)
+                        if (GetMatch(names[i].Value, lastUsed) >= 0)
                             index = i;
                     }
                 }
